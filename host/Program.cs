@@ -41,6 +41,7 @@ public static class Program
             case "move":
             case "release":
                 EngineHost.SetMouse(new Vector3(Num(w[1]), Num(w[2]), 0), w[0] == "press", w[0] == "release");
+                EngineHost.Frame();
                 break;
             case "click":
                 Click(w[1], w[2]);

@@ -29,8 +29,9 @@ public class GameManager : MonoBehaviour
     private void Awake()
     {
         GM = this;
-        // The static value survives scene reloads, so each load resets it here.
+        // The static values survive scene reloads, so each load resets them here.
         GameDifficulty = 5;
+        UnderWorldPage.GameStart = false;
     }
 
     private void Update()

@@ -1,0 +1,435 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static World;
+
+/// <summary>One test a job of shared/JOBS.md, through the scenes as the host builds them.</summary>
+public class JobTests
+{
+    static Rope Rope => Player.rope;
+
+    /// <summary>Clears the enemies and buffs so that a shot meets only walls.</summary>
+    static void ClearSky()
+    {
+        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
+        foreach (Transform t in Obj("Buffs").transform) Object.DestroyImmediate(t.gameObject);
+    }
+
+    static void WaitRope(RopeState leaving, int frames = 90)
+    {
+        for (int i = 0; i < frames && Rope.ropeState == leaving; i++) Frames(1);
+    }
+
+    static void HoldRightWall()
+    {
+        GameManager.GM.GameDifficultyDecreaseSpeed = 1000;
+        ClearSky();
+        Swipe(300, 150);
+        WaitRope(RopeState.inStretch);
+        Assert.Equal(RopeState.inHold, Rope.ropeState);
+    }
+
+    [Fact]
+    public void TitleScreen()
+    {
+        EngineHost.SetScreen(1080, 2160);
+        Load(tutorialDone: false, save: "{\"RopeIndex\":1,\"SwordIndex\":2}");
+        EngineHost.SetScreen(1080, 1920);
+        Frames(1);
+        Assert.False(Obj("GameControl").activeSelf);
+        Assert.False(Obj("Ground").activeSelf);
+        Assert.True(Obj("CrossSword").activeSelf);
+        Assert.False(Obj("Sword").activeSelf);
+        Assert.Equal(12, Rope.maxLength);
+        Assert.Equal(Player.transform, Rope.transform.parent);
+        Assert.Equal(Rope.transform, One<LiveLine>().point0);
+        Assert.True(Obj("TutorialPage").activeSelf);
+        Assert.Equal(67.5f, Get<Camera>("Main Camera").fieldOfView, 3);
+        Assert.False(Obj("StartBtn").activeSelf);
+        Seconds(2.2f);
+        Assert.True(Obj("StartBtn").activeSelf);
+        Assert.Equal(new Vector3(0, -1, -12), Obj("Main Camera").transform.position);
+        Seconds(1.2f);
+        Assert.Equal(0f, Get<SpriteRenderer>("Name").color.a);
+    }
+
+    [Fact]
+    public void TutorialPrompt()
+    {
+        Load(tutorialDone: false);
+        Frames(1);
+        Program.Click("TutorialPage", "ExitPage");
+        Assert.False(Obj("TutorialPage").activeSelf);
+        Program.Click("TBtn", "ShowTPage");
+        Assert.True(Obj("TutorialPage").activeSelf);
+        Program.Click("TutorialPage", "PlayTutorial");
+        Frames(1);
+        Assert.Equal(1, EngineHost.CurrentScene);
+        Assert.Contains("\"HaveTutorial\":true", SaveFile);
+        EngineHost.LoadScene(0);
+        Frames(1);
+        Assert.False(Obj("TutorialPage").activeSelf);
+    }
+
+    [Fact]
+    public void StartTheClimb()
+    {
+        Load();
+        Seconds(3);
+        var log = new System.IO.StringWriter();
+        var stdout = System.Console.Out;
+        System.Console.SetOut(log);
+        try { StartClimb(); }
+        finally { System.Console.SetOut(stdout); }
+        Assert.Contains("GAME START", log.ToString());
+        Assert.True(Obj("GameControl").activeSelf);
+        Assert.True(Obj("Ground").activeSelf);
+        Assert.True(Obj("Canvas_Game").activeSelf);
+        Assert.True(Get<CameraFollow>("Main Camera").enabled);
+        Assert.False(Player.GetComponent<Rigidbody>().isKinematic);
+        Assert.True(Player.transform.position.y >= 3);
+        Assert.Equal(5f, Obj("Main Camera").transform.eulerAngles.x, 2);
+        Assert.False(Obj("UnderWallCanvas").activeSelf);
+    }
+
+    [Fact]
+    public void ShootTheRope()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        Swipe(0, 0);
+        Assert.Equal(RopeState.inBag, Rope.ropeState);
+        int difficulty = GameManager.GameDifficulty;
+        HoldRightWall();
+        Assert.Equal("Wall", Rope.transform.parent.tag);
+        Assert.Equal(difficulty + 2, GameManager.GameDifficulty);
+        Frames(3);
+        var line = One<LiveLine>();
+        Vector3[] quad = line.GetComponent<MeshFilter>().mesh.vertices;
+        Assert.True(Vector3.Distance(quad[0] + line.relativePos, Rope.transform.position) < 0.1f);
+        Assert.NotEqual(Color.white.g, line.GetComponent<MeshRenderer>().material.color.g);
+    }
+
+    [Fact]
+    public void PullAlongTheRope()
+    {
+        Load();
+        StartClimb();
+        HoldRightWall();
+        var body = Player.GetComponent<Rigidbody>();
+        Vector3 d = Rope.GetRopeDirection() * 200;
+        Press(540, 960);
+        Move(540 - d.y, 960 + d.x);
+        Assert.Equal(RopeState.inHold, Rope.ropeState);
+        Vector3 v0 = body.velocity;
+        Move(540 + d.x, 960 + d.y);
+        Frames(10);
+        Assert.Equal(RopeState.inDrag, Rope.ropeState);
+        Assert.True(Player.dragArrow.arrow.activeSelf);
+        Assert.True(Vector3.Dot(body.velocity - v0, -Rope.GetRopeDirection()) > 3);
+        Release(540 + d.x, 960 + d.y);
+        Assert.Equal(RopeState.inBack, Rope.ropeState);
+        Assert.False(Player.dragArrow.arrow.activeSelf);
+    }
+
+    /// <summary>Puts a big enemy of the given size just above the player and flies up into it.</summary>
+    internal static Enemy FlyThrough(float size, float speed = 12)
+    {
+        var enemy = SpawnEnemy(0, size, Player.transform.position + new Vector3(0, 0.9f + size / 2, 0));
+        Player.GetComponent<Rigidbody>().velocity = new Vector3(0, speed, 0);
+        Frames(8);
+        return enemy;
+    }
+
+    internal static Enemy SpawnEnemy(int type, float size, Vector3 position)
+    {
+        var builder = One<WallBuilder>();
+        var enemy = Object.Instantiate(builder.EnemyPrefab[type], builder.enemyTrans).GetComponent<Enemy>();
+        enemy.SetSize(size);
+        enemy.transform.position = position;
+        return enemy;
+    }
+
+    [Fact]
+    public void SwordCut()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        var enemy = FlyThrough(1.6f, 15);
+        Assert.True(enemy == null);
+        Assert.Equal(2, EngineHost.SceneObjects.Count(g => g.name == "Enemy(Clone)"));
+        Assert.Contains(EngineHost.SceneObjects, g => g.name.StartsWith("CutEffect"));
+        Assert.Single(EngineHost.SceneObjects, g => g.name == "SoundBarrier(Clone)");
+        Assert.True(Player.GetComponent<Rigidbody>().drag > 0);
+        Assert.True(Vector3.Distance(Obj("Sword").transform.position, Player.transform.position) < 1.5f);
+    }
+
+    [Fact]
+    public void CutEnemyDiesIntoTwoBodies()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        FlyThrough(1.6f);
+        Assert.Equal(2, Count("DeadEnemy"));
+        Assert.Equal("5", Get<Text>("KillScoreText").text);
+        Assert.Contains(EngineHost.SceneObjects, g => g.name == "KillAsh(Clone)");
+    }
+
+    [Fact]
+    public void RopeCutsSmallEnemy()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        var enemy = SpawnEnemy(0, 1, Player.transform.position + new Vector3(2, 1, 0));
+        enemy.tag = "SmallEnemy";
+        enemy.isBigEnemy = false;
+        Frames(1);
+        Swipe(300, 150);
+        Frames(12);
+        Assert.True(enemy == null);
+        Assert.NotEqual(RopeState.inBag, Rope.ropeState);
+        Assert.Contains(EngineHost.SceneObjects, g => g.name == "RopeCutEffect(Clone)");
+    }
+
+    [Fact]
+    public void IceEnemyExplodes()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        var ice = SpawnEnemy(1, 1, Player.transform.position + new Vector3(2.2f, 1.1f, 0));
+        Frames(1);
+        Swipe(300, 150);
+        WaitRope(RopeState.inStretch);
+        Assert.Equal(ice.transform, Rope.transform.parent);
+        int smooth = Count("SmoothWall");
+        Seconds(2.6f);
+        Assert.True(Count("SmoothWall") > smooth);
+    }
+
+    [Fact]
+    public void BumpingIntoABigEnemy()
+    {
+        Load();
+        StartClimb();
+        ClearSky();
+        GameManager.GM.GameDifficultyDecreaseSpeed = 1000;
+        int difficulty = GameManager.GameDifficulty;
+        var body = Player.GetComponent<Rigidbody>();
+        body.velocity = Vector3.zero;
+        SpawnEnemy(0, 1, Player.transform.position + new Vector3(0.6f, 0, 0));
+        Frames(3);
+        Assert.Equal(difficulty + 1, GameManager.GameDifficulty);
+        Assert.True(body.velocity.x < 0);
+    }
+
+    [Fact]
+    public void EndlessWalls()
+    {
+        Load();
+        Frames(1);
+        float top = EngineHost.SceneObjects.Where(g => g.tag == "Wall").Max(g => g.transform.position.y);
+        Assert.True(top > 20);
+        Assert.True(EngineHost.SceneObjects.Count(g => g.GetComponent<Enemy>() != null) > 0);
+        Player.transform.position = new Vector3(0, 25, 0);
+        Frames(2);
+        float newTop = EngineHost.SceneObjects.Where(g => g.tag == "Wall").Max(g => g.transform.position.y);
+        Assert.True(newTop > top + 5);
+        Assert.True(Obj("LeftWalls").transform.GetChild(0).position.y > -5);
+    }
+
+    [Fact]
+    public void RisingHazard()
+    {
+        Load();
+        StartClimb();
+        Transform hazard = Obj("GameKiller").transform;
+        Player.GetComponent<Rigidbody>().isKinematic = true;
+        Player.transform.position = hazard.position + new Vector3(0, 5, 0);
+        Frames(1);
+        float y = hazard.position.y;
+        Seconds(1);
+        Assert.InRange(hazard.position.y - y, 0.5f, 3f);
+        Player.transform.position = new Vector3(0, 200, 0);
+        Frames(1);
+        Assert.Equal(200 - 16, hazard.position.y, 1);
+    }
+
+    [Fact]
+    public void GameOver()
+    {
+        Load(save: "{\"HaveTutorial\":true,\"HeightRecord\":3}");
+        StartClimb();
+        Player.transform.position = new Vector3(0, 40, 0);
+        Frames(2);
+        Player.transform.position = Obj("GameKiller").transform.position;
+        Frames(2);
+        Assert.True(Obj("GameOverPage").activeSelf);
+        Assert.False(Obj("GameControl").activeSelf);
+        Assert.False(UnderWorldPage.GameStart);
+        Assert.True(Player.GetComponent<Rigidbody>().isKinematic);
+        Assert.False(Get<CameraFollow>("Main Camera").enabled);
+        Seconds(1.8f);
+        Assert.Equal("20", Get<Text>("HeightScoreText").text);
+        Assert.Contains("\"HeightRecord\":20", SaveFile);
+        Assert.True(Get<Slider>("HeightRecordSlider").value > 1);
+    }
+
+    [Fact]
+    public void Score()
+    {
+        Load();
+        StartClimb();
+        Player.transform.position = new Vector3(0, 31.7f, 0);
+        Frames(1);
+        ScoreRecord.instance.AddScore(3);
+        Player.transform.position = new Vector3(0, 25, 0);
+        Frames(1);
+        Assert.Equal("11", Get<Text>("ScoreText").text);
+        Assert.Equal("3", Get<Text>("KillScoreText").text);
+        Assert.Equal("3", Get<Text>("AddScoreText").text);
+    }
+
+    [Fact]
+    public void PauseDebugAndExit()
+    {
+        Load();
+        StartClimb();
+        Program.Click("StopPage", "ShowStopPage");
+        Assert.Equal(0f, Time.timeScale);
+        Vector3 p = Player.transform.position;
+        Frames(5);
+        Assert.Equal(p, Player.transform.position);
+        Program.Click("StopPage", "ContinueBtn");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Obj("StopPage").activeSelf);
+        Program.Click("StopPage", "ShowDebug");
+        Frames(1);
+        Assert.Contains("ropeState inBag", Get<Text>("DebugInfo").text);
+        Assert.Contains("Game Difficult", Get<Text>("DebugInfo").text);
+        GameManager.AddGameDifficulty(20);
+        Program.Click("StopPage", "ShowStopPage");
+        Program.Click("StopPage", "ExitBtn");
+        Assert.Equal(1f, Time.timeScale);
+        Seconds(0.9f);
+        Assert.True(Obj("GameControl").activeSelf);
+        Seconds(0.2f);
+        Assert.False(Obj("GameControl").activeSelf);
+        Assert.Equal(5, GameManager.GameDifficulty);
+        Assert.False(UnderWorldPage.GameStart);
+    }
+
+    [Fact]
+    public void RopePageEquipsAndSaves()
+    {
+        Load();
+        Frames(1);
+        GameObject line = One<LiveLine>().gameObject;
+        Program.Click("RopePage", "ShowRopePage");
+        Seconds(0.5f);
+        Assert.Equal("Normal Rope", Get<Text>("RopeName").text);
+        Assert.Equal(Rope.ropeColor.Evaluate(0).b, Get<MeshRenderer>("RopeEff").material.color.b, 3);
+        Program.Click("RopePage", "TurnRight");
+        Seconds(0.4f);
+        Assert.Equal("Long Rope", Get<Text>("RopeName").text);
+        Program.Click("RopePage", "TurnRight");
+        Seconds(0.4f);
+        Assert.Equal("Normal Rope", Get<Text>("RopeName").text);
+        Program.Click("RopePage", "TurnLeft");
+        Program.Click("RopePage", "ShowPropertyText");
+        Assert.True(Obj("LengthText").activeSelf);
+        Program.Click("RopePage", "HideRopePage");
+        Seconds(0.5f);
+        Assert.False(Obj("RopePage").activeSelf);
+        Assert.Equal(12, Rope.maxLength);
+        Assert.Equal(Rope.transform, line.GetComponent<LiveLine>().point0);
+        Assert.Single(EngineHost.SceneObjects, g => g.GetComponent<LiveLine>() != null);
+        Assert.Contains("\"RopeIndex\":1", SaveFile);
+    }
+
+    [Fact]
+    public void SwordPageEquipsAndSaves()
+    {
+        Load();
+        Frames(1);
+        Program.Click("SwordPage", "ShowSwordPage");
+        Seconds(0.7f);
+        Assert.Equal("Sword", Get<Text>("SwordName").text);
+        Program.Click("SwordPage", "TurnLeft");
+        Seconds(0.7f);
+        Assert.Equal("Cross Sword", Get<Text>("SwordName").text);
+        Assert.Equal("Cuts cross left and right", Get<Text>("SwordAddition").text);
+        Assert.True(Get<Image>("SwordMain").fillAmount > 0.9f);
+        Assert.True(Obj("CrossSword").activeSelf);
+        Assert.False(Obj("Sword").activeSelf);
+        Program.Click("SwordPage", "HideSwordPage");
+        Seconds(0.5f);
+        Assert.False(Obj("SwordPage").activeSelf);
+        Assert.Equal(Get<CrossSword>("CrossSword"), Player.mySword);
+        Assert.Contains("\"SwordIndex\":2", SaveFile);
+    }
+
+    [Fact]
+    public void MakerPage()
+    {
+        Load();
+        Frames(1);
+        Program.Click("MakerPage", "ShowMakerPage");
+        Assert.True(Obj("MakerPageObj").activeSelf);
+        Program.Click("MakerPage", "CloseMakerPage");
+        Frames(1);
+        Assert.True(Obj("MakerText2").activeSelf);
+        Seconds(1.1f);
+        Assert.False(Obj("MakerPageObj").activeSelf);
+        Assert.True(Obj("MakerText1").activeSelf);
+        Assert.False(Obj("MakerText2").activeSelf);
+    }
+
+    [Fact]
+    public void SavedProgress()
+    {
+        Load();
+        Frames(1);
+        DataManager.DM.PD.SwordIndex = 1;
+        DataManager.DM.PD.HeightRecord = 42;
+        DataManager.DM.SavaPlayerData();
+        EngineHost.LoadScene(0);
+        Frames(1);
+        Assert.Equal(42, DataManager.DM.PD.HeightRecord);
+        Assert.True(Obj("BlingSword").activeSelf);
+    }
+
+    [Fact]
+    public void Tutorial()
+    {
+        Load(1);
+        Seconds(5.5f);
+        Assert.True(Obj("ClickText").activeSelf);
+        Press(540, 960);
+        Assert.False(Obj("ClickText").activeSelf);
+        Seconds(1.2f);
+        Release(540, 960);
+        Press(540, 960);
+        Release(540, 960);
+        Seconds(8.1f);
+        Assert.Null(Player.transform.parent);
+        Assert.False(Player.GetComponent<Rigidbody>().isKinematic);
+        Assert.NotNull(Rope);
+        Assert.True(Obj("GameControl").activeSelf);
+        Assert.True(Obj("RopePage").activeSelf);
+        Swipe(300, 500);
+        for (int i = 0; i < 60 && Obj("RightWall").transform.childCount == 0; i++) Frames(1);
+        Assert.Contains(EngineHost.SceneObjects, g => g.name == "EdgeEffect(Clone)");
+        Vector3 d = Rope.GetRopeDirection() * 200;
+        Press(540, 960);
+        Move(540 + d.x, 960 + d.y);
+        Seconds(1.6f);
+        Assert.True(Obj("New Camera").activeSelf);
+        Assert.False(Obj("Old Camera").activeSelf);
+    }
+}
