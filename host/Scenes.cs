@@ -376,7 +376,7 @@ public static class Scenes
             WallPrefab("SmoothWall", Mat(0.8f, 0.9f, 1)),
             WallPrefab("RedWall", Mat(0.9f, 0.1f, 0.1f)),
         };
-        builder.wallDifficultLinked = new List<float> { 0, 0.6f, 0.4f };
+        builder.wallDifficultLinked = new List<float> { 0, 0.3f, 0.6f };
         builder.leftWallsTrans = Obj("LeftWalls").transform;
         builder.rightWallsTrans = Obj("RightWalls").transform;
         builder.startHeight = -6;
