@@ -287,14 +287,15 @@ public static class Scenes
         return page;
     }
 
-    static ColliderEff Edge(string name, float x, PlayerControl pc)
+    /// <summary>A thin trigger at x spanning y from bottom to bottom + height, tagged Ash so the rope flies through.</summary>
+    static ColliderEff Edge(string name, float x, float bottom, float height, PlayerControl pc)
     {
-        var go = Obj(name, null, new Vector3(x, 5000, 0));
+        var go = Obj(name, null, new Vector3(x, bottom + height / 2, 0));
         go.tag = "Ash";
         go.layer = EdgeLayer;
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
-        box.size = new Vector3(0.1f, 10000, 2);
+        box.size = new Vector3(0.1f, height, 2);
         var eff = go.AddComponent<ColliderEff>();
         eff.effect = Effect("EdgeEffect");
         eff.posX = x;
@@ -502,8 +503,8 @@ public static class Scenes
         maker.text1 = Label("MakerText1", maker.MakerPageObj.transform, "Made by the UnderWorld team").gameObject;
         maker.text2 = Label("MakerText2", maker.MakerPageObj.transform, "Thanks for playing", false).gameObject;
 
-        Edge("LeftEdge", -3.9f, pc);
-        Edge("RightEdge", 3.9f, pc);
+        Edge("LeftEdge", -3.9f, 0, 10000, pc);
+        Edge("RightEdge", 3.9f, 0, 10000, pc);
     }
 
     // ---------- scene 1: the tutorial ----------
@@ -577,16 +578,7 @@ public static class Scenes
         swordPiece.SwordPage = swordPage.gameObject;
         swordPiece.CutText = tutorial.CutText;
 
-        var edge = Obj("ColliderEff", null, new Vector3(3.9f, 10, 0));
-        edge.tag = "Ash";
-        edge.layer = EdgeLayer;
-        var box = edge.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = new Vector3(0.1f, 40, 2);
-        var colliderEff = edge.AddComponent<ColliderEff>();
-        colliderEff.effect = Effect("EdgeEffect");
-        colliderEff.posX = 3.9f;
-        colliderEff.PC = pc;
+        Edge("ColliderEff", 3.9f, -10, 40, pc);
 
         var end = Obj("EndCube").AddComponent<EndCube>();
         var endCube = Cube("EndCubeObj", null, new Vector3(0, 18, 0), Vector3.one, Mat(1, 1, 0.5f), false);

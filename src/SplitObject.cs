@@ -52,13 +52,13 @@ namespace SplitMesh
             piece0 = MakePiece(negative, share0);
             piece1 = MakePiece(positive, 1 - share0);
 
+            var cutWorld = cut.ConvertAll(p => transform.TransformPoint(p));
             cutLength = 0;
-            for (int i = 0; i < cut.Count; i++)
+            for (int i = 0; i < cutWorld.Count; i++)
             {
-                for (int j = i + 1; j < cut.Count; j++)
+                for (int j = i + 1; j < cutWorld.Count; j++)
                 {
-                    cutLength = Mathf.Max(cutLength,
-                        Vector3.Distance(transform.TransformPoint(cut[i]), transform.TransformPoint(cut[j])));
+                    cutLength = Mathf.Max(cutLength, Vector3.Distance(cutWorld[i], cutWorld[j]));
                 }
             }
 
@@ -106,9 +106,9 @@ namespace SplitMesh
                 centre += p;
             }
             centre /= cut.Count;
+            Vector3 a = transform.TransformPoint(centre);
             for (int i = 0; i < cut.Count; i += 2)
             {
-                Vector3 a = transform.TransformPoint(centre);
                 Vector3 normal = Vector3.Cross(transform.TransformPoint(cut[i]) - a, transform.TransformPoint(cut[i + 1]) - a);
                 if (Vector3.Dot(normal, facing) >= 0)
                 {

@@ -9,13 +9,6 @@ public class JobTests
 {
     static Rope Rope => Player.rope;
 
-    /// <summary>Clears the enemies and buffs so that a shot meets only walls.</summary>
-    static void ClearSky()
-    {
-        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
-        foreach (Transform t in Obj("Buffs").transform) Object.DestroyImmediate(t.gameObject);
-    }
-
     static void WaitRope(RopeState leaving, int frames = 90)
     {
         for (int i = 0; i < frames && Rope.ropeState == leaving; i++) Frames(1);

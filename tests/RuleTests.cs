@@ -182,20 +182,14 @@ public class RuleTests
         Assert.True(enemy == null);
     }
 
-    static void Aim(float dx, float dy)
-    {
-        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
-        foreach (Transform t in Obj("Buffs").transform) Object.DestroyImmediate(t.gameObject);
-        Swipe(dx, dy);
-    }
-
     [Fact]
     public void RopeMissesAndComesBack()
     {
         Load();
         StartClimb();
         Player.GetComponent<Rigidbody>().isKinematic = true;
-        Aim(0, 300);
+        ClearSky();
+        Swipe(0, 300);
         Seconds(0.35f);
         Assert.Equal(RopeState.inBack, Rope.ropeState);
         Seconds(0.5f);
@@ -210,7 +204,8 @@ public class RuleTests
         StartClimb();
         Player.GetComponent<Rigidbody>().isKinematic = true;
         foreach (Transform t in Obj("RightWalls").transform) t.tag = "SmoothWall";
-        Aim(300, 0);
+        ClearSky();
+        Swipe(300, 0);
         Seconds(0.35f);
         Assert.NotEqual(RopeState.inHold, Rope.ropeState);
         Assert.Contains(EngineHost.SceneObjects, g => g.name == "ReleaseEffect(Clone)");
@@ -222,7 +217,8 @@ public class RuleTests
         Load();
         StartClimb();
         Player.GetComponent<Rigidbody>().isKinematic = true;
-        Aim(300, 0);
+        ClearSky();
+        Swipe(300, 0);
         Seconds(0.35f);
         Assert.Equal(RopeState.inHold, Rope.ropeState);
         Player.transform.position += new Vector3(0, -20, 0);
@@ -236,7 +232,7 @@ public class RuleTests
         Load();
         StartClimb();
         Player.GetComponent<Rigidbody>().isKinematic = true;
-        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
+        ClearSky();
         var enemy = JobTests.SpawnEnemy(0, 1, Player.transform.position + new Vector3(3, 0, 0));
         Frames(1);
         Swipe(300, 0);
@@ -284,7 +280,7 @@ public class RuleTests
     {
         Load(save: "{\"HaveTutorial\":true,\"SwordIndex\":1}");
         StartClimb();
-        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
+        ClearSky();
         Get<BlingSword>("BlingSword").blingDistanceRange = new Vector2(4, 4);
         float y = Player.transform.position.y;
         JobTests.FlyThrough(1.6f);
@@ -296,7 +292,7 @@ public class RuleTests
     {
         Load(save: "{\"HaveTutorial\":true,\"SwordIndex\":2}", seed: 3);
         StartClimb();
-        foreach (Transform t in Obj("Enemies").transform) Object.DestroyImmediate(t.gameObject);
+        ClearSky();
         Get<CrossSword>("CrossSword").subCutPossible = 1;
         var side = JobTests.SpawnEnemy(0, 1, Player.transform.position + new Vector3(2.5f, 3, 0));
         JobTests.FlyThrough(1.6f);

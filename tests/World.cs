@@ -22,7 +22,6 @@ public static class World
         registered = true;
         Time.timeScale = 1;
         Rope.ropeState = RopeState.inBag;
-        UnderWorldPage.GameStart = false;
         UnityEngine.Random.InitState(seed);
         EngineHost.LoadScene(scene);
     }
@@ -45,6 +44,13 @@ public static class World
     {
         Press(540, 960);
         Release(540 + dx, 960 + dy);
+    }
+
+    /// <summary>Clears the enemies and buffs so that a shot meets only walls.</summary>
+    public static void ClearSky()
+    {
+        foreach (Transform t in Obj("Enemies").transform) UnityEngine.Object.DestroyImmediate(t.gameObject);
+        foreach (Transform t in Obj("Buffs").transform) UnityEngine.Object.DestroyImmediate(t.gameObject);
     }
 
     public static GameObject Obj(string name) => EngineHost.SceneObjects.First(g => g.name == name);

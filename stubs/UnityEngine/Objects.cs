@@ -250,9 +250,6 @@ namespace UnityEngine
                 case AsyncOperation op:
                     ready = () => op.isDone;
                     break;
-                case Coroutine c:
-                    ready = () => c.done;
-                    break;
                 default:
                     ready = () => EngineHost.frame > frame;
                     break;

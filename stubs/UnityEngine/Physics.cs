@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity;
