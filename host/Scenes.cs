@@ -18,8 +18,8 @@ public static class Scenes
         Physics.IgnoreLayerCollision(RopeLayer, BuffLayer);
         Physics.IgnoreLayerCollision(EdgeLayer, KillerLayer);
         Physics.IgnoreLayerCollision(EdgeLayer, PlayerLayer);
-        EngineHost.RegisterResource("Prefabs/Ash/AshEffect", () => Effect("AshEffect"));
-        EngineHost.RegisterResource("Prefabs/Ash/AshEffect_Blue", () => Effect("AshEffect_Blue"));
+        EngineHost.RegisterResource("Prefabs/Ash/AshEffect", () => Effect("AshEffect", false));
+        EngineHost.RegisterResource("Prefabs/Ash/AshEffect_Blue", () => Effect("AshEffect_Blue", false));
         EngineHost.RegisterScene(0, BuildMain);
         EngineHost.RegisterScene(1, BuildTutorial);
     }
@@ -76,11 +76,12 @@ public static class Scenes
         return go;
     }
 
-    /// <summary>A prefab with one child, as the particle effects have.</summary>
-    static GameObject Effect(string name)
+    /// <summary>A prefab with one child, as the particle effects have; unless src/ destroys it, it ends by itself.</summary>
+    static GameObject Effect(string name, bool endsItself = true)
     {
         var go = Obj(name);
         Obj("Particles", go.transform);
+        if (endsItself) go.AddComponent<ParticleEnd>();
         return EngineHost.MarkAsset(go);
     }
 
@@ -164,7 +165,7 @@ public static class Scenes
         rope.dragMinAngle_Player = angle;
         rope.lineMeshPrefab = line;
         rope.ropeColor = Grad(near, far);
-        rope.ReleaseEffPrefab = Effect("ReleaseEffect");
+        rope.ReleaseEffPrefab = Effect("ReleaseEffect", false);
         rope.cutEffectPrefab = Effect("RopeCutEffect");
         rope.shoot = new AudioClip();
         rope.smooth = new AudioClip();
@@ -400,7 +401,7 @@ public static class Scenes
         builder.enemySizeRange = new Vector2(0.8f, 1.6f);
         builder.enemyPosRange = new Vector2(-2.5f, 2.5f);
         builder.enemyAddHeightRange = new Vector2(3, 6);
-        var killAsh = Effect("KillAsh");
+        var killAsh = Effect("KillAsh", false);
         builder.EnemyPrefab = new List<GameObject> { EnemyPrefab("Enemy", false, killAsh), EnemyPrefab("IceEnemy", true, killAsh) };
         builder.enemyDifficultLinked = new List<float> { 0, 2 };
         var buff = Cube("Buff", null, Vector3.zero, Vector3.one * 0.4f, Mat(1, 0.9f, 0.2f), false);
@@ -461,6 +462,7 @@ public static class Scenes
         manager.GameControl = gameControl;
         manager.GameOverPage = overGo;
         manager.Curtain = Img("Curtain", Ui("CurtainCanvas", null).transform, false);
+        manager.Curtain.color = Color.clear;
 
         // Title screen.
         var underWall = Ui("UnderWallCanvas", null);
@@ -493,7 +495,7 @@ public static class Scenes
         page.NameTrans = nameGo.transform;
         page.NameSprite = nameGo.AddComponent<SpriteRenderer>();
         page.NameSprite.sprite = new Sprite();
-        page.downCurve = Curve(0, 1);
+        page.downCurve = Curve(1, 0);
         page.FlyForce = 500;
         page.CF = follow;
         page.Canvas_Game = canvasGame;
@@ -591,4 +593,10 @@ public static class Scenes
         end.Curtain = Img("Curtain", canvas.transform);
         end.Curtain.color = Color.clear;
     }
+}
+
+/// <summary>Stand-in for a particle effect whose stop action is Destroy: it ends itself after a second.</summary>
+public class ParticleEnd : MonoBehaviour
+{
+    void Start() => Destroy(gameObject, 1f);
 }

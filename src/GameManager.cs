@@ -32,6 +32,7 @@ public class GameManager : MonoBehaviour
         // The static values survive scene reloads, so each load resets them here.
         GameDifficulty = 5;
         UnderWorldPage.GameStart = false;
+        Rope.ropeState = RopeState.inBag;
     }
 
     private void Update()

@@ -473,6 +473,7 @@ public class RopePage : MonoBehaviour
 
     void HidePropertyTextImmdiately()
     {
+        keepRotate = true;
         LengthTextTrans.localScale = Vector3.zero;
         SpeedTextTrans.localScale = Vector3.zero;
         ForceTextTrans.localScale = Vector3.zero;

@@ -49,8 +49,23 @@ namespace SplitMesh
             float volume1 = Volume(positive);
             float share0 = volume0 + volume1 > 0 ? volume0 / (volume0 + volume1) : 0.5f;
 
+            // A rope end held by this object is handed to the piece on its side, not copied.
+            var ropeEnds = new List<Transform>();
+            foreach (Transform child in transform)
+            {
+                if (child.tag.Equals("LineEnd"))
+                {
+                    ropeEnds.Add(child);
+                }
+            }
+            ropeEnds.ForEach(end => end.parent = null);
+
             piece0 = MakePiece(negative, share0);
             piece1 = MakePiece(positive, 1 - share0);
+            foreach (Transform end in ropeEnds)
+            {
+                end.parent = (plane.GetDistanceToPoint(end.position) < 0 ? piece0 : piece1).transform;
+            }
 
             var cutWorld = cut.ConvertAll(p => transform.TransformPoint(p));
             cutLength = 0;

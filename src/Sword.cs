@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Follows the player with a smoothed offset and copies its cut settings into PlayerControl at
-/// Start. Each frame it drives the animator's pSpeed and Cut.
+/// Start and on each Equip. Each frame it drives the animator's pSpeed and Cut.
 /// </summary>
 public class Sword : MonoBehaviour
 {
@@ -30,15 +30,23 @@ public class Sword : MonoBehaviour
 	void Start()
     {
 		// INIT
-		PC = GameObject.FindGameObjectWithTag("Player")
-			.GetComponent<PlayerControl>();
 		sound = GetComponent<AudioSource>();
-		PC.mySword = this;
-		PlayerRigid = PC.playerRigid;
-		PlayerTrans = PC.transform;
+		Equip();
 		// The offset comes from the scene placement, so the sword keeps its starting position
 		// relative to the player.
 		defaultOffset = transform.position - PlayerTrans.position;
+	}
+
+	/// <summary>
+	/// Makes this the sword the player cuts with; the sword page calls it on each change.
+	/// </summary>
+	public void Equip()
+	{
+		PC = GameObject.FindGameObjectWithTag("Player")
+			.GetComponent<PlayerControl>();
+		PC.mySword = this;
+		PlayerRigid = PC.playerRigid;
+		PlayerTrans = PC.transform;
 		PC.minCutVelocity = cutMinSpeed;
 		PC.velocityLoss = cutLossVelocity;
 		PC.cutExcludeForce = cutExcludeForce;

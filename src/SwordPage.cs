@@ -142,6 +142,7 @@ public class SwordPage : MonoBehaviour
             if (i != inUseIndex) swordObject[i].SetActive(false);
         }
         swordObject[swordIndex].SetActive(true);
+        swordObject[swordIndex].GetComponent<Sword>().Equip();
     }
     public void HideLockSign()
     {
@@ -451,6 +452,7 @@ public class SwordPage : MonoBehaviour
     }
     void HidePropertyTextImmdiately()
     {
+        keepRotate = true;
         cutExcludeTextTrans.localScale = Vector3.zero;
         cutForceTextTrans.localScale = Vector3.zero;
         cutLossTextTrans.localScale = Vector3.zero;

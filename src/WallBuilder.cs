@@ -314,7 +314,7 @@ public class WallBuilder : MonoBehaviour
                 // 10, step 3, size 2 puts the enemy at 13, and the next one starts from 14.
                 enemyHeight += heightChange;
                 newEnemy.position = new Vector3(
-                    Random.Range(enemyPosRange.x, enemyPosRange.y),
+                    enemyPos.x,
                     enemyHeight,
                     0f);
                 enemyHeight += enemySize / 2;

@@ -40,7 +40,13 @@ public class JobTests
         Assert.True(Obj("TutorialPage").activeSelf);
         Assert.Equal(67.5f, Get<Camera>("Main Camera").fieldOfView, 3);
         Assert.False(Obj("StartBtn").activeSelf);
-        Seconds(2.2f);
+        Transform camera = Obj("Main Camera").transform;
+        Seconds(0.5f);
+        float early = camera.position.y;
+        Seconds(1);
+        Assert.InRange(camera.position.y, -1f, early - 0.3f);
+        Assert.True(early < 1);
+        Seconds(0.7f);
         Assert.True(Obj("StartBtn").activeSelf);
         Assert.Equal(new Vector3(0, -1, -12), Obj("Main Camera").transform.position);
         Seconds(1.2f);
@@ -151,13 +157,26 @@ public class JobTests
         Load();
         StartClimb();
         ClearSky();
-        var enemy = FlyThrough(1.6f, 15);
+        var enemy = SpawnEnemy(0, 1.6f, Player.transform.position + new Vector3(0, 1.7f, 0));
+        Frames(1);
+        Swipe(0, 300);
+        WaitRope(RopeState.inStretch);
+        Assert.Equal(enemy.transform, Rope.transform.parent);
+        Player.GetComponent<Rigidbody>().velocity = new Vector3(0, 15, 0);
+        Frames(8);
         Assert.True(enemy == null);
         Assert.Equal(2, EngineHost.SceneObjects.Count(g => g.name == "Enemy(Clone)"));
+        Assert.Equal(1, Count("LineEnd"));
+        Assert.Equal("Enemy(Clone)", Rope.transform.parent.name);
         Assert.Contains(EngineHost.SceneObjects, g => g.name.StartsWith("CutEffect"));
         Assert.Single(EngineHost.SceneObjects, g => g.name == "SoundBarrier(Clone)");
         Assert.True(Player.GetComponent<Rigidbody>().drag > 0);
         Assert.True(Vector3.Distance(Obj("Sword").transform.position, Player.transform.position) < 1.5f);
+        Seconds(1);
+        Assert.DoesNotContain(EngineHost.SceneObjects, g => g.name == "SoundBarrier(Clone)" || g.name.StartsWith("CutEffect"));
+        Player.GetComponent<Rigidbody>().velocity = new Vector3(0, 25, 0);
+        Frames(1);
+        Assert.Single(EngineHost.SceneObjects, g => g.name == "SoundBarrier(Clone)");
     }
 
     [Fact]
@@ -229,8 +248,16 @@ public class JobTests
         float top = EngineHost.SceneObjects.Where(g => g.tag == "Wall").Max(g => g.transform.position.y);
         Assert.True(top > 20);
         Assert.True(EngineHost.SceneObjects.Count(g => g.GetComponent<Enemy>() != null) > 0);
-        Player.transform.position = new Vector3(0, 25, 0);
-        Frames(2);
+        var block = new GameObject("Block").AddComponent<BoxCollider>();
+        block.transform.position = new Vector3(-1.5f, 55, 0);
+        block.transform.localScale = new Vector3(3, 50, 1);
+        var enemies = EngineHost.SceneObjects.Where(g => g.GetComponent<Enemy>() != null).ToList();
+        Player.transform.position = new Vector3(0, 70, 0);
+        Frames(6);
+        var added = EngineHost.SceneObjects.Where(g => g.GetComponent<Enemy>() != null).Except(enemies).ToList();
+        Assert.True(added.Count > 3);
+        var blocked = new Bounds(block.transform.position, block.transform.localScale);
+        Assert.DoesNotContain(added, g => blocked.Intersects(new Bounds(g.transform.position, g.transform.localScale)));
         float newTop = EngineHost.SceneObjects.Where(g => g.tag == "Wall").Max(g => g.transform.position.y);
         Assert.True(newTop > top + 5);
         Assert.True(Obj("LeftWalls").transform.GetChild(0).position.y > -5);
@@ -306,15 +333,19 @@ public class JobTests
         Assert.Contains("ropeState inBag", Get<Text>("DebugInfo").text);
         Assert.Contains("Game Difficult", Get<Text>("DebugInfo").text);
         GameManager.AddGameDifficulty(20);
+        HoldRightWall();
         Program.Click("StopPage", "ShowStopPage");
         Program.Click("StopPage", "ExitBtn");
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0f, Get<Image>("Curtain").color.a);
+        Assert.Equal(0f, Get<Image>("Curtain").color.r);
         Seconds(0.9f);
         Assert.True(Obj("GameControl").activeSelf);
         Seconds(0.2f);
         Assert.False(Obj("GameControl").activeSelf);
         Assert.Equal(5, GameManager.GameDifficulty);
         Assert.False(UnderWorldPage.GameStart);
+        Assert.Equal(RopeState.inBag, Rope.ropeState);
     }
 
     [Fact]
@@ -343,6 +374,10 @@ public class JobTests
         Assert.Equal(Rope.transform, line.GetComponent<LiveLine>().point0);
         Assert.Single(EngineHost.SceneObjects, g => g.GetComponent<LiveLine>() != null);
         Assert.Contains("\"RopeIndex\":1", SaveFile);
+        Program.Click("RopePage", "ShowRopePage");
+        Program.Click("RopePage", "ShowPropertyText");
+        Seconds(0.5f);
+        Assert.Equal(1f, Obj("LengthText").transform.localScale.x, 2);
     }
 
     [Fact]
@@ -360,11 +395,23 @@ public class JobTests
         Assert.True(Get<Image>("SwordMain").fillAmount > 0.9f);
         Assert.True(Obj("CrossSword").activeSelf);
         Assert.False(Obj("Sword").activeSelf);
+        Program.Click("SwordPage", "ShowPropertyText");
         Program.Click("SwordPage", "HideSwordPage");
         Seconds(0.5f);
         Assert.False(Obj("SwordPage").activeSelf);
         Assert.Equal(Get<CrossSword>("CrossSword"), Player.mySword);
         Assert.Contains("\"SwordIndex\":2", SaveFile);
+        Program.Click("SwordPage", "ShowSwordPage");
+        Seconds(0.7f);
+        Program.Click("SwordPage", "ShowPropertyText");
+        Seconds(0.5f);
+        Assert.Equal(1f, Obj("CutForceText").transform.localScale.x, 2);
+        Program.Click("SwordPage", "TurnRight");
+        Seconds(0.7f);
+        Program.Click("SwordPage", "HideSwordPage");
+        Seconds(0.5f);
+        Assert.Equal(Get<Sword>("Sword"), Player.mySword);
+        Assert.Equal(8f, Player.minCutVelocity);
     }
 
     [Fact]

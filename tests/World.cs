@@ -21,9 +21,10 @@ public static class World
         if (!registered) Scenes.Register();
         registered = true;
         Time.timeScale = 1;
-        Rope.ropeState = RopeState.inBag;
         UnityEngine.Random.InitState(seed);
-        EngineHost.LoadScene(scene);
+        // Scene 1 is reached from the title screen, as in the game.
+        EngineHost.LoadScene(0);
+        if (scene != 0) EngineHost.LoadScene(scene);
     }
 
     public static string SaveFile => File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerData.json"));
