@@ -367,7 +367,7 @@ public static class Scenes
 
         var gameControl = Obj("GameControl", null, default, false);
         gameControl.AddComponent<MainInput>().PC = pc;
-        var ground = Cube("Ground", null, new Vector3(0, -1, 0), new Vector3(12, 1, 4), Mat(0.3f, 0.25f, 0.2f), false);
+        var ground = Cube("Ground", null, new Vector3(0, -1, 0), new Vector3(12, 1, 4), Mat(0.3f, 0.25f, 0.2f));
         ground.SetActive(false);
 
         // Walls, their pools, enemies and buffs.

@@ -128,9 +128,53 @@ public class JobTests
         Assert.Equal(RopeState.inDrag, Rope.ropeState);
         Assert.True(Player.dragArrow.arrow.activeSelf);
         Assert.True(Vector3.Dot(body.velocity - v0, -Rope.GetRopeDirection()) > 3);
+        Frames(60);
+        Assert.False(InsideAWall());
         Release(540 + d.x, 960 + d.y);
         Assert.Equal(RopeState.inBack, Rope.ropeState);
         Assert.False(Player.dragArrow.arrow.activeSelf);
+    }
+
+    static bool InsideAWall()
+    {
+        var player = new Bounds(Player.transform.position, Vector3.one * 0.45f);
+        return EngineHost.SceneObjects.Any(g => g.tag.EndsWith("Wall") && new Bounds(g.transform.position, g.transform.lossyScale).Intersects(player));
+    }
+
+    [Fact]
+    public void ClimbOnSolidWalls()
+    {
+        Load();
+        StartClimb();
+        Seconds(4);
+        var body = Player.GetComponent<Rigidbody>();
+        Assert.Equal(-0.25f, Player.transform.position.y, 2);
+        Assert.Equal(0f, body.velocity.y);
+        float best = 0;
+        for (int shot = 0; shot < 8 && UnderWorldPage.GameStart; shot++)
+        {
+            // Across the shaft to the other wall, pull along the rope, let go and wait for the top.
+            float side = Player.transform.position.x > 0 ? -1 : 1;
+            Swipe(side * 260, 180);
+            WaitRope(RopeState.inStretch);
+            if (Rope.ropeState != RopeState.inHold)
+            {
+                WaitRope(RopeState.inBack, 120);
+                continue;
+            }
+            Press(540, 960);
+            Move(540 - side * 37, 934);
+            for (int i = 0; i < 45 && Rope.ropeState != RopeState.inBack; i++) Frames(1);
+            Release(540 - side * 37, 934);
+            for (int i = 0; i < 60 && body.velocity.y > 1; i++) Frames(1);
+            best = Mathf.Max(best, Player.transform.position.y);
+            Assert.False(InsideAWall());
+        }
+        Assert.True(best > 30);
+        Player.transform.position = Obj("GameKiller").transform.position;
+        Seconds(2);
+        Assert.Contains("\"HeightRecord\":" + ScoreRecord.instance.GetHeightScore(), SaveFile);
+        Assert.True(ScoreRecord.instance.GetHeightScore() > 10);
     }
 
     /// <summary>Puts a big enemy of the given size just above the player and flies up into it.</summary>

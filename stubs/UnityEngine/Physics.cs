@@ -1,5 +1,7 @@
 // Plain stand-in for the Unity engine: bodies that move by force, gravity and drag, and colliders as
-// world boxes that send trigger and collision messages. No collision response, no spin.
+// world boxes that send trigger and collision messages. A moving body's solid box is pushed out of
+// the solid boxes that no moving body carries, in the x-y plane the game plays in, and loses the
+// velocity that points into them; moving bodies pass through each other. No spin.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,6 +143,7 @@ namespace UnityEngine
                         events.Add((a, b, before ? "OnCollisionStay" : "OnCollisionEnter"));
                 }
             touching = now;
+            Separate(all, boxes);
             foreach (var (a, b, message) in events)
             {
                 bool trigger = message == "OnTriggerEnter";
@@ -148,6 +151,38 @@ namespace UnityEngine
                 EngineHost.SendTo(a.gameObject, message, trigger ? b : new Collision { collider = b });
                 if (a.destroyed || b.destroyed) continue;
                 EngineHost.SendTo(b.gameObject, message, trigger ? a : new Collision { collider = a });
+            }
+        }
+
+        /// <summary>Pushes each moving solid collider out of the still solid ones along the axis of least overlap.</summary>
+        static void Separate(List<Collider> all, List<Bounds> boxes)
+        {
+            for (int i = 0; i < all.Count; i++)
+            {
+                Collider c = all[i];
+                var rb = c.attachedRigidbody;
+                if (c.isTrigger || rb == null || rb.isKinematic) continue;
+                for (int j = 0; j < all.Count; j++)
+                {
+                    Collider o = all[j];
+                    Bounds a = boxes[i], b = boxes[j];
+                    if (o.isTrigger || !a.Intersects(b) || Moving(o) || ignored[c.gameObject.layer, o.gameObject.layer]) continue;
+                    float left = a.max.x - b.min.x, right = b.max.x - a.min.x, down = a.max.y - b.min.y, up = b.max.y - a.min.y;
+                    float dx = left < right ? -left : right, dy = down < up ? -down : up;
+                    Vector3 v = rb.velocity;
+                    if (Math.Abs(dx) < Math.Abs(dy))
+                    {
+                        rb.transform.position += new Vector3(dx, 0, 0);
+                        if (v.x * dx < 0) v.x = 0;
+                    }
+                    else
+                    {
+                        rb.transform.position += new Vector3(0, dy, 0);
+                        if (v.y * dy < 0) v.y = 0;
+                    }
+                    rb.velocity = v;
+                    boxes[i] = c.WorldBounds;
+                }
             }
         }
 
