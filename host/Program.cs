@@ -70,7 +70,7 @@ public static class Program
         throw new ArgumentException(objectName + " has no " + method);
     }
 
-    /// <summary>The screen as text: the active texts, the player, the rope and the active objects by tag.</summary>
+    /// <summary>The screen as text: the active texts that can be seen, the player, the rope and the active objects by tag.</summary>
     public static string Show()
     {
         var objects = EngineHost.SceneObjects.Where(g => g.activeInHierarchy).ToList();
@@ -78,7 +78,7 @@ public static class Program
         foreach (var go in objects)
         {
             var text = go.GetComponent<Text>();
-            if (text != null) s.AppendLine(go.name + ": " + text.text.Replace("\n", " | "));
+            if (text != null && text.color.a > 0) s.AppendLine(go.name + ": " + text.text.Replace("\n", " | "));
         }
         var player = GameObject.FindGameObjectWithTag("Player");
         if (player != null)

@@ -534,6 +534,7 @@ public static class Scenes
         leftWall.tag = "Wall";
         var rightWall = Cube("RightWall", null, new Vector3(4.5f, 10, 0), new Vector3(1, 40, 2));
         rightWall.tag = "Wall";
+        Cube("Floor", null, new Vector3(0, -4, 0), new Vector3(8, 1, 2));
 
         var canvas = Ui("Canvas", null);
         var ropePage = MakeRopePage(canvas.transform, pc, new List<GameObject> { rope });
@@ -559,9 +560,9 @@ public static class Scenes
         foreach (var t in new[] { tutorial.ShootText, tutorial.DragText, tutorial.CutText }) t.color = Color.clear;
 
         var caseCube = Obj("CaseCubeTutorial").AddComponent<CaseCubeTutorial>();
-        caseCube.CaseCubeTrans = Cube("CaseCube", null, new Vector3(0, 8, 0), Vector3.one).transform;
+        caseCube.CaseCubeTrans = Cube("CaseCube", null, new Vector3(0.5f, 3, 0), Vector3.one).transform;
         caseCube.CaseCubeTrans.gameObject.tag = "Wall";
-        caseCube.airWall2 = Cube("AirWall2", null, new Vector3(0, 11, 0), new Vector3(7, 0.2f, 2), null);
+        caseCube.airWall2 = Cube("AirWall2", null, new Vector3(0, 11, 0), new Vector3(8, 0.2f, 2), null);
         caseCube.speedUpText = Label("SpeedUpText", canvas.transform, "Pull hard to speed up");
         caseCube.speedUpTrans = caseCube.speedUpText.transform;
         caseCube.releaseText = Label("ReleaseText", canvas.transform, "Release to fly");
@@ -570,20 +571,20 @@ public static class Scenes
         foreach (var t in new[] { caseCube.speedUpText, caseCube.releaseText, caseCube.EndText }) t.color = Color.clear;
         caseCube.PC = pc;
 
-        var piece = Cube("SwordPieceTutorial", null, new Vector3(0, 13, 0), Vector3.one * 0.6f, Mat(1, 0.9f, 0.3f), false);
+        var piece = Cube("SwordPieceTutorial", null, new Vector3(1.25f, 12, 0), Vector3.one * 0.6f, Mat(1, 0.9f, 0.3f), false);
         piece.AddComponent<BoxCollider>().isTrigger = true;
         piece.AddComponent<Animator>();
         var swordPiece = piece.AddComponent<SwordPieceTutorial>();
         swordPiece.swordRelativePos = new Vector3(0.8f, 0, 0);
         swordPiece.sword = swords[0];
-        swordPiece.airWall = Cube("AirWall", null, new Vector3(0, 15, 0), new Vector3(7, 0.2f, 2), null);
+        swordPiece.airWall = Cube("AirWall", null, new Vector3(0, 15, 0), new Vector3(8, 0.2f, 2), null);
         swordPiece.SwordPage = swordPage.gameObject;
         swordPiece.CutText = tutorial.CutText;
 
         Edge("ColliderEff", 3.9f, -10, 40, pc);
 
         var end = Obj("EndCube").AddComponent<EndCube>();
-        var endCube = Cube("EndCubeObj", null, new Vector3(0, 18, 0), Vector3.one, Mat(1, 1, 0.5f), false);
+        var endCube = Cube("EndCubeObj", null, new Vector3(1.25f, 18, 0), Vector3.one, Mat(1, 1, 0.5f), false);
         endCube.layer = EnemyLayer;
         var endRigid = endCube.AddComponent<Rigidbody>();
         endRigid.useGravity = false;

@@ -506,14 +506,32 @@ public class JobTests
         Assert.NotNull(Rope);
         Assert.True(Obj("GameControl").activeSelf);
         Assert.True(Obj("RopePage").activeSelf);
+        Seconds(2);
+        Assert.True(Get<Text>("ShootText").color.a > 0);
+        Assert.Equal(-3.25f, Player.transform.position.y, 2);
         Swipe(300, 500);
         for (int i = 0; i < 60 && Obj("RightWall").transform.childCount == 0; i++) Frames(1);
         Assert.Contains(EngineHost.SceneObjects, g => g.name == "EdgeEffect(Clone)");
-        Vector3 d = Rope.GetRopeDirection() * 200;
         Press(540, 960);
-        Move(540 + d.x, 960 + d.y);
-        Seconds(1.6f);
+        Move(500, 893);
+        Seconds(1);
+        Release(500, 893);
         Assert.True(Obj("New Camera").activeSelf);
         Assert.False(Obj("Old Camera").activeSelf);
+        // Back on the floor: hold the case cube's side, speed up past it, through the sword piece and the end cube.
+        Seconds(3);
+        Swipe(-275, 625);
+        for (int i = 0; i < 60 && Obj("CaseCube").transform.childCount == 0; i++) Frames(1);
+        Assert.Equal(1, Obj("CaseCube").transform.childCount);
+        Press(540, 960);
+        Move(580, 870);
+        Seconds(1);
+        Release(580, 870);
+        Assert.False(Obj("AirWall2").activeSelf);
+        Seconds(0.5f);
+        Assert.True(Obj("Sword").activeSelf);
+        Assert.False(Obj("AirWall").activeSelf);
+        Seconds(1.5f);
+        Assert.Equal(0, EngineHost.CurrentScene);
     }
 }
