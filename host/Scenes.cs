@@ -595,9 +595,3 @@ public static class Scenes
         end.Curtain.color = Color.clear;
     }
 }
-
-/// <summary>Stand-in for a particle effect whose stop action is Destroy: it ends itself after a second.</summary>
-public class ParticleEnd : MonoBehaviour
-{
-    void Start() => Destroy(gameObject, 1f);
-}
