@@ -186,6 +186,17 @@ public class JobTests
         return enemy;
     }
 
+    /// <summary>Puts an enemy beside the player and shoots the rope at it until it holds.</summary>
+    static Enemy GraspNewEnemy(int type, float size, Vector3 offset, float dx, float dy)
+    {
+        var enemy = SpawnEnemy(type, size, Player.transform.position + offset);
+        Frames(1);
+        Swipe(dx, dy);
+        WaitRope(RopeState.inStretch);
+        Assert.Equal(enemy.transform, Rope.transform.parent);
+        return enemy;
+    }
+
     internal static Enemy SpawnEnemy(int type, float size, Vector3 position)
     {
         var builder = One<WallBuilder>();
@@ -201,11 +212,7 @@ public class JobTests
         Load();
         StartClimb();
         ClearSky();
-        var enemy = SpawnEnemy(0, 1.6f, Player.transform.position + new Vector3(0, 1.7f, 0));
-        Frames(1);
-        Swipe(0, 300);
-        WaitRope(RopeState.inStretch);
-        Assert.Equal(enemy.transform, Rope.transform.parent);
+        var enemy = GraspNewEnemy(0, 1.6f, new Vector3(0, 1.7f, 0), 0, 300);
         Player.GetComponent<Rigidbody>().velocity = new Vector3(0, 15, 0);
         Frames(8);
         Assert.True(enemy == null);
@@ -258,11 +265,7 @@ public class JobTests
         Load();
         StartClimb();
         ClearSky();
-        var ice = SpawnEnemy(1, 1, Player.transform.position + new Vector3(2.2f, 1.1f, 0));
-        Frames(1);
-        Swipe(300, 150);
-        WaitRope(RopeState.inStretch);
-        Assert.Equal(ice.transform, Rope.transform.parent);
+        GraspNewEnemy(1, 1, new Vector3(2.2f, 1.1f, 0), 300, 150);
         int smooth = Count("SmoothWall");
         Seconds(2.6f);
         Assert.True(Count("SmoothWall") > smooth);
