@@ -8,7 +8,7 @@ using SplitMesh;
 
 public static class Scenes
 {
-    public const int PlayerLayer = 9, RopeLayer = 8, KillerLayer = 10, EnemyLayer = 11, EdgeLayer = 12, BuffLayer = 13;
+    public const int PlayerLayer = 9, RopeLayer = 8, KillerLayer = 10, EnemyLayer = 11, EdgeLayer = 12, BuffLayer = 13, GroundLayer = 14;
 
     /// <summary>Registers both scenes, the two Resources and the project's layer settings.</summary>
     public static void Register()
@@ -16,6 +16,7 @@ public static class Scenes
         Physics.IgnoreLayerCollision(RopeLayer, PlayerLayer);
         Physics.IgnoreLayerCollision(RopeLayer, KillerLayer);
         Physics.IgnoreLayerCollision(RopeLayer, BuffLayer);
+        Physics.IgnoreLayerCollision(RopeLayer, GroundLayer);
         Physics.IgnoreLayerCollision(EdgeLayer, KillerLayer);
         Physics.IgnoreLayerCollision(EdgeLayer, PlayerLayer);
         EngineHost.RegisterResource("Prefabs/Ash/AshEffect", () => Effect("AshEffect", false));
@@ -223,7 +224,7 @@ public static class Scenes
         page.ropePrefab = ropes.ConvertAll(r => r.GetComponent<Rope>());
         page.RopeMain = Img("RopeMain", t);
         page.RopeShadow = Img("RopeShadow", t);
-        page.RopeName = Label("RopeName", t);
+        page.RopeName = Label("RopeName", t, "Normal Rope");
         page.RopeNameTrans = page.RopeName.transform;
         page.ropeName = new[] { "Normal Rope", "Long Rope" };
         page.unlockHeight = new[] { 0, 100 };
@@ -263,7 +264,7 @@ public static class Scenes
         page.SwordMain = Img("SwordMain", t);
         page.SwordShadow = Img("SwordShadow", t);
         page.SwordHighlight = Img("SwordHighlight", t);
-        page.SwordNameText = Label("SwordName", t);
+        page.SwordNameText = Label("SwordName", t, "Sword");
         page.SwordNameTrans = page.SwordNameText.transform;
         page.SwordAdditionText = Label("SwordAddition", t);
         page.SwordAdditionSign = Img("SwordAdditionSign", t);
@@ -368,6 +369,7 @@ public static class Scenes
         var gameControl = Obj("GameControl", null, default, false);
         gameControl.AddComponent<MainInput>().PC = pc;
         var ground = Cube("Ground", null, new Vector3(0, -1, 0), new Vector3(12, 1, 4), Mat(0.3f, 0.25f, 0.2f));
+        ground.layer = GroundLayer;
         ground.SetActive(false);
 
         // Walls, their pools, enemies and buffs.
@@ -534,7 +536,7 @@ public static class Scenes
         leftWall.tag = "Wall";
         var rightWall = Cube("RightWall", null, new Vector3(4.5f, 10, 0), new Vector3(1, 40, 2));
         rightWall.tag = "Wall";
-        Cube("Floor", null, new Vector3(0, -4, 0), new Vector3(8, 1, 2));
+        Cube("Floor", null, new Vector3(0, -4, 0), new Vector3(8, 1, 2)).layer = GroundLayer;
 
         var canvas = Ui("Canvas", null);
         var ropePage = MakeRopePage(canvas.transform, pc, new List<GameObject> { rope });
@@ -563,6 +565,7 @@ public static class Scenes
         caseCube.CaseCubeTrans = Cube("CaseCube", null, new Vector3(0.5f, 3, 0), Vector3.one).transform;
         caseCube.CaseCubeTrans.gameObject.tag = "Wall";
         caseCube.airWall2 = Cube("AirWall2", null, new Vector3(0, 11, 0), new Vector3(8, 0.2f, 2), null);
+        caseCube.airWall2.layer = GroundLayer;
         caseCube.speedUpText = Label("SpeedUpText", canvas.transform, "Pull hard to speed up");
         caseCube.speedUpTrans = caseCube.speedUpText.transform;
         caseCube.releaseText = Label("ReleaseText", canvas.transform, "Release to fly");
@@ -578,6 +581,7 @@ public static class Scenes
         swordPiece.swordRelativePos = new Vector3(0.8f, 0, 0);
         swordPiece.sword = swords[0];
         swordPiece.airWall = Cube("AirWall", null, new Vector3(0, 15, 0), new Vector3(8, 0.2f, 2), null);
+        swordPiece.airWall.layer = GroundLayer;
         swordPiece.SwordPage = swordPage.gameObject;
         swordPiece.CutText = tutorial.CutText;
 

@@ -100,6 +100,10 @@ public class JobTests
         ClearSky();
         Swipe(0, 0);
         Assert.Equal(RopeState.inBag, Rope.ropeState);
+        Swipe(0, -300);
+        WaitRope(RopeState.inStretch);
+        WaitRope(RopeState.inBack);
+        Assert.Equal(RopeState.inBag, Rope.ropeState);
         int difficulty = GameManager.GameDifficulty;
         HoldRightWall();
         Assert.Equal("Wall", Rope.transform.parent.tag);
@@ -509,6 +513,7 @@ public class JobTests
         Assert.NotNull(Rope);
         Assert.True(Obj("GameControl").activeSelf);
         Assert.True(Obj("RopePage").activeSelf);
+        Assert.Equal("Normal Rope", Get<Text>("RopeName").text);
         Seconds(2);
         Assert.True(Get<Text>("ShootText").color.a > 0);
         Assert.Equal(-3.25f, Player.transform.position.y, 2);
@@ -533,6 +538,7 @@ public class JobTests
         Assert.False(Obj("AirWall2").activeSelf);
         Seconds(0.5f);
         Assert.True(Obj("Sword").activeSelf);
+        Assert.Equal("Sword", Get<Text>("SwordName").text);
         Assert.False(Obj("AirWall").activeSelf);
         Seconds(1.5f);
         Assert.Equal(0, EngineHost.CurrentScene);
