@@ -224,9 +224,9 @@ public static class Scenes
         page.ropePrefab = ropes.ConvertAll(r => r.GetComponent<Rope>());
         page.RopeMain = Img("RopeMain", t);
         page.RopeShadow = Img("RopeShadow", t);
-        page.RopeName = Label("RopeName", t, "Normal Rope");
-        page.RopeNameTrans = page.RopeName.transform;
         page.ropeName = new[] { "Normal Rope", "Long Rope" };
+        page.RopeName = Label("RopeName", t, page.ropeName[0]);
+        page.RopeNameTrans = page.RopeName.transform;
         page.unlockHeight = new[] { 0, 100 };
         page.Lock = Ui("Lock", t, false);
         page.LockText = Label("LockText", page.Lock.transform);
@@ -264,7 +264,7 @@ public static class Scenes
         page.SwordMain = Img("SwordMain", t);
         page.SwordShadow = Img("SwordShadow", t);
         page.SwordHighlight = Img("SwordHighlight", t);
-        page.SwordNameText = Label("SwordName", t, "Sword");
+        page.SwordNameText = Label("SwordName", t, page.swordName[0]);
         page.SwordNameTrans = page.SwordNameText.transform;
         page.SwordAdditionText = Label("SwordAddition", t);
         page.SwordAdditionSign = Img("SwordAdditionSign", t);
