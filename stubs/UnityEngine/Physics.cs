@@ -160,8 +160,8 @@ namespace UnityEngine
             for (int i = 0; i < all.Count; i++)
             {
                 Collider c = all[i];
+                if (c.isTrigger || !Moving(c)) continue;
                 var rb = c.attachedRigidbody;
-                if (c.isTrigger || rb == null || rb.isKinematic) continue;
                 for (int j = 0; j < all.Count; j++)
                 {
                     Collider o = all[j];
