@@ -411,6 +411,7 @@ public static class Scenes
         buff.layer = BuffLayer;
         buff.AddComponent<SphereCollider>().isTrigger = true;
         builder.buffPrefab = new List<GameObject> { EngineHost.MarkAsset(buff) };
+        builder.posXRange = new Vector2(-2.5f, 2.5f);
         builder.heightIntervalRange = new Vector2(10, 5);
         builder.buffTrans = Obj("Buffs").transform;
 

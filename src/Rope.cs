@@ -213,6 +213,7 @@ public class Rope : MonoBehaviour
         splits.Clear();
         ropeEndTrans.parent = null;
         ropeState = RopeState.inBack;
+        distanceRecord_last = 100;
     }
 
     public void BackRope()

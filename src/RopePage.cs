@@ -136,9 +136,12 @@ public class RopePage : MonoBehaviour
         
         HidePropertyText();
         
-        ropeIndex = inUseIndex;
         ShowRopeEff();
         HideLockSign();
+        if (unlockHeight[inUseIndex] <= curHeight)
+            ropeIndex = inUseIndex;
+        else
+            StartCoroutine(ShowLock());
     }
     
     public void TurnLeft()
@@ -151,9 +154,12 @@ public class RopePage : MonoBehaviour
         
         HidePropertyText();
         
-        ropeIndex = inUseIndex;
         ShowRopeEff();
         HideLockSign();
+        if (unlockHeight[inUseIndex] <= curHeight)
+            ropeIndex = inUseIndex;
+        else
+            StartCoroutine(ShowLock());
     }
 
     public void HideLockSign()
@@ -165,7 +171,8 @@ public class RopePage : MonoBehaviour
     IEnumerator ClosePageAnim()
     {
         yield return new WaitForSeconds(0.4f);
-        gameObject.SetActive(false);
+        if (!inDisplay)
+            gameObject.SetActive(false);
     }
 
     void ShowRopeEff()

@@ -109,11 +109,12 @@ public class SwordPage : MonoBehaviour
         ExchangeSwordMain();
         ExchangeSwordName(1);
         HidePropertyText();
-        swordIndex = inUseIndex;
+        HideLockSign();
+        if (unlockHeight[inUseIndex] <= curHeight) swordIndex = inUseIndex;
+        else StartCoroutine(ShowLock());
 
         AddSword();
         StartCoroutine(ShowSwordAdditionAnim());
-        HideLockSign();
     }
     public void TurnLeft()
     {
@@ -124,16 +125,17 @@ public class SwordPage : MonoBehaviour
         ExchangeSwordMain();
         ExchangeSwordName(-1);
         HidePropertyText();
-        swordIndex = inUseIndex;
+        HideLockSign();
+        if (unlockHeight[inUseIndex] <= curHeight) swordIndex = inUseIndex;
+        else StartCoroutine(ShowLock());
 
         AddSword();
         StartCoroutine(ShowSwordAdditionAnim());
-        HideLockSign();
     }
     IEnumerator ClosePageAnim()
     {
         yield return new WaitForSeconds(0.4f);
-        gameObject.SetActive(false);
+        if (!inDisplay) gameObject.SetActive(false);
     }
     void AddSword()
     {

@@ -99,8 +99,11 @@ public class UnderWorldPage : MonoBehaviour
         NameSprite.color = Color.clear;
     }
 
+    bool startPressed;
     public void StartGame()
     {
+        if (startPressed) return;
+        startPressed = true;
         StartCoroutine(StartBtnAnim());
     }
     IEnumerator StartBtnAnim()

@@ -148,8 +148,7 @@ public class WallBuilder : MonoBehaviour
             wallLeftTrans.parent = leftWallsTrans;
             wallLeftTrans.localScale = Vector3.one * wallWidth;
             // From here wallWidth is the half extent. The cursor rises by one half before placing,
-            // so the block is centred on it. The other half is added only inside the type-0 branch
-            // below.
+            // so the block is centred on it, and by the other half after it.
             wallWidth /= 2;
             // Keeps the block inside the column's x range. It is pushed back in by up to 0.5 more
             // so the edge is not perfectly straight.
@@ -214,8 +213,8 @@ public class WallBuilder : MonoBehaviour
                         DecoM.wallDecorations.Add(decoObj.GetComponent<wallDecoration>());
                     }
                 }
-                wallPos_Left.y += wallWidth;
             }
+            wallPos_Left.y += wallWidth;
         }
         // Mirrors the left column, with the x clamp tested on the block's left edge against the
         // right range.
@@ -286,8 +285,8 @@ public class WallBuilder : MonoBehaviour
                         DecoM.wallDecorations.Add(decoObj.GetComponent<wallDecoration>());
                     }
                 }
-                wallPos_Right.y += wallWidth;
             }
+            wallPos_Right.y += wallWidth;
         }
 
         // A candidate spot that overlaps any collider is redrawn. Every attempt spends spawnCnt,
@@ -328,7 +327,7 @@ public class WallBuilder : MonoBehaviour
                 heightIntervalRange.x, heightIntervalRange.y, GameManager.GameDifficulty / 100f);
             int buffType = Random.Range(0, buffPrefab.Count);
 
-            buffPos = new Vector3(Random.Range(enemyPosRange.x, enemyPosRange.y), buffHeight + buffHeightInterval, 0f);
+            buffPos = new Vector3(Random.Range(posXRange.x, posXRange.y), buffHeight + buffHeightInterval, 0f);
             Instantiate(buffPrefab[buffType], buffPos, Quaternion.identity).transform.parent = buffTrans;
             buffHeight = buffPos.y;
         }

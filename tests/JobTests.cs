@@ -402,7 +402,7 @@ public class JobTests
     [Fact]
     public void RopePageEquipsAndSaves()
     {
-        Load();
+        Load(save: "{\"HaveTutorial\":true,\"HeightRecord\":100}");
         Frames(1);
         GameObject line = One<LiveLine>().gameObject;
         Program.Click("RopePage", "ShowRopePage");
@@ -434,7 +434,7 @@ public class JobTests
     [Fact]
     public void SwordPageEquipsAndSaves()
     {
-        Load();
+        Load(save: "{\"HaveTutorial\":true,\"HeightRecord\":200}");
         Frames(1);
         Program.Click("SwordPage", "ShowSwordPage");
         Seconds(0.7f);

@@ -150,6 +150,42 @@ public class RuleTests
         Frames(1);
         Assert.True(Count("SmoothWall") > 0);
         Assert.True(Count("RedWall") > 0);
+        foreach (string column in new[] { "LeftWalls", "RightWalls" })
+        {
+            var blocks = Obj(column).transform.Cast<Transform>().ToList();
+            for (int i = 1; i < blocks.Count; i++)
+                Assert.True(blocks[i].position.y - blocks[i - 1].position.y >= (blocks[i].localScale.y + blocks[i - 1].localScale.y) / 2 - 0.001f);
+        }
+    }
+
+    [Fact]
+    public void LockedRopeAndSwordAreNotEquippedAndPagesReopenAtOnce()
+    {
+        Load();
+        Frames(1);
+        Program.Click("RopePage", "ShowRopePage");
+        Frames(1);
+        Program.Click("RopePage", "TurnRight");
+        Assert.True(Get<RopePage>("RopePage").Lock.activeSelf);
+        Assert.Equal("100", Get<RopePage>("RopePage").LockText.text);
+        Program.Click("RopePage", "HideRopePage");
+        Seconds(0.1f);
+        Program.Click("RopePage", "ShowRopePage");
+        Seconds(0.5f);
+        Assert.True(Obj("RopePage").activeSelf);
+        Assert.Equal(9, Player.rope.maxLength);
+        Assert.Contains("\"RopeIndex\":0", SaveFile);
+        Program.Click("SwordPage", "ShowSwordPage");
+        Frames(1);
+        Program.Click("SwordPage", "TurnLeft");
+        Assert.Equal("200", Get<SwordPage>("SwordPage").LockText.text);
+        Program.Click("SwordPage", "HideSwordPage");
+        Seconds(0.1f);
+        Program.Click("SwordPage", "ShowSwordPage");
+        Seconds(0.5f);
+        Assert.True(Obj("SwordPage").activeSelf);
+        Assert.Equal(Get<Sword>("Sword"), Player.mySword);
+        Assert.Contains("\"SwordIndex\":0", SaveFile);
     }
 
     [Fact]
