@@ -213,7 +213,6 @@ public class Rope : MonoBehaviour
         splits.Clear();
         ropeEndTrans.parent = null;
         ropeState = RopeState.inBack;
-        distanceRecord_last = 100;
     }
 
     public void BackRope()
@@ -293,6 +292,8 @@ public class Rope : MonoBehaviour
         }
 
         missTarget = false;
+        // A rope that latches on during a return starts its next return afresh.
+        distanceRecord_last = 100;
 
         ropeState = RopeState.inHold;
 
