@@ -120,10 +120,10 @@ public class CrossSword : Sword
 		
 		piece0.transform.position += horizonDir * sign * cutExcludeDistance;
 		piece1.transform.position += -horizonDir * sign * cutExcludeDistance;
-		Rigidbody p0R = piece0.GetComponent<Rigidbody>();
-		Rigidbody p1R = piece1.GetComponent<Rigidbody>();
-		p0R.AddForce(horizonDir * sign * p0R.mass * cutExcludeForce);
-		p1R.AddForce(-horizonDir * sign * p1R.mass * cutExcludeForce);
+		Rigidbody piece0Rig = piece0.GetComponent<Rigidbody>();
+		Rigidbody piece1Rig = piece1.GetComponent<Rigidbody>();
+		piece0Rig.AddForce(horizonDir * sign * piece0Rig.mass * cutExcludeForce);
+		piece1Rig.AddForce(-horizonDir * sign * piece1Rig.mass * cutExcludeForce);
 	}
 
 	void AddCutEffect(Vector3 cutDir, float cutLength)
@@ -138,8 +138,8 @@ public class CrossSword : Sword
 		// forward axis.
 		cutEffect.position = transform.position + cutDir * (cutLength / 2f);
 		cutEffect.rotation = Quaternion.LookRotation(cutDir);
-		Vector3 temp = cutEffect.localScale;
-		temp.z = cutLength * 1.2f;
-		cutEffect.localScale = temp;
+		Vector3 size = cutEffect.localScale;
+		size.z = cutLength * 1.2f;
+		cutEffect.localScale = size;
 	}
 }

@@ -89,8 +89,8 @@ public class Enemy : MonoBehaviour
         float HP_1_ratio = HP_1 / originHealth;
 
         // Holds the larger of the two piece ratios, so the bigger piece decides.
-        float min_fRatio = Mathf.Max(HP_0_ratio, HP_1_ratio);
-        float min_HP_R = Mathf.Max(HP_0 / Health, HP_1 / Health);
+        float max_fRatio = Mathf.Max(HP_0_ratio, HP_1_ratio);
+        float max_HP_R = Mathf.Max(HP_0 / Health, HP_1 / Health);
 
         if (isDeadBody)
         {
@@ -104,8 +104,8 @@ public class Enemy : MonoBehaviour
         {
             // Bounds are exclusive. & and | evaluate both sides, which gives the same result here
             // because neither side has side effects.
-            if ((min_fRatio > deadSplitRatio_Big.x & min_fRatio < deadSplitRatio_Big.y) | 
-                (min_HP_R > deadSplitRatio_Big.x & min_HP_R < deadSplitRatio_Big.y))
+            if ((max_fRatio > deadSplitRatio_Big.x & max_fRatio < deadSplitRatio_Big.y) | 
+                (max_HP_R > deadSplitRatio_Big.x & max_HP_R < deadSplitRatio_Big.y))
             {
                 InEnemyDie();
                 p0_E.BigEnemyDie();
@@ -118,9 +118,9 @@ public class Enemy : MonoBehaviour
         }
         else
         {
-            if (min_HP_R > deadSplitRatio_Small.x & min_HP_R < deadSplitRatio_Small.y)
+            if (max_HP_R > deadSplitRatio_Small.x & max_HP_R < deadSplitRatio_Small.y)
             {
-                Debug.Log("is Small Die " + min_HP_R + "  " + Health);
+                Debug.Log("is Small Die " + max_HP_R + "  " + Health);
                 p0_E.SmallEnemyDie();
                 p1_E.SmallEnemyDie();
                 return false;

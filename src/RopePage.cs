@@ -177,16 +177,16 @@ public class RopePage : MonoBehaviour
 
     void ShowRopeEff()
     {
-        GradientColorKey[] _cx = new GradientColorKey[1];
-        GradientAlphaKey[] _ax = new GradientAlphaKey[1];
+        GradientColorKey[] colorKeys = new GradientColorKey[1];
+        GradientAlphaKey[] alphaKeys = new GradientAlphaKey[1];
         
-        _cx[0].color =  curRope.ropeColor.Evaluate(0f);
-        _cx[0].time = 0f;
+        colorKeys[0].color =  curRope.ropeColor.Evaluate(0f);
+        colorKeys[0].time = 0f;
         
-        _ax[0].alpha = 1f;
-        _ax[0].time = 0f;
+        alphaKeys[0].alpha = 1f;
+        alphaKeys[0].time = 0f;
         
-        ropeEff.colorChange.SetKeys(_cx, _ax);
+        ropeEff.colorChange.SetKeys(colorKeys, alphaKeys);
         ropeEff.inUse = true;
     }
     

@@ -427,10 +427,10 @@ public class SwordPage : MonoBehaviour
             r = t / duration;
             yield return null;
 
-            Vector3 ofs = Vector3.one * r;
-            cutExcludeTextTrans.localScale = ofs;
-            cutForceTextTrans.localScale = ofs;
-            cutLossTextTrans.localScale = ofs;
+            Vector3 scale = Vector3.one * r;
+            cutExcludeTextTrans.localScale = scale;
+            cutForceTextTrans.localScale = scale;
+            cutLossTextTrans.localScale = scale;
         }
     }
     IEnumerator HidePropertyTextAnim()
@@ -443,10 +443,10 @@ public class SwordPage : MonoBehaviour
             r = 1 - t / duration;
             yield return null;
 
-            Vector3 ofs = Vector3.one * r;
-            cutExcludeTextTrans.localScale = ofs;
-            cutForceTextTrans.localScale = ofs;
-            cutLossTextTrans.localScale = ofs;
+            Vector3 scale = Vector3.one * r;
+            cutExcludeTextTrans.localScale = scale;
+            cutForceTextTrans.localScale = scale;
+            cutLossTextTrans.localScale = scale;
         }
         cutExcludeTextTrans.gameObject.SetActive(false);
         cutForceTextTrans.gameObject.SetActive(false);

@@ -38,7 +38,7 @@ public class SwordPieceTutorial : MonoBehaviour
             sword.transform.localPosition = swordRelativePos;
             sword.SetActive(true);
             // The offset is applied 0.2 seconds later, after the sword is unparented.
-            StartCoroutine(set());
+            StartCoroutine(SetSwordOffset());
             sword.transform.parent = null;
             anim.SetTrigger("Get");
             inGet = true;
@@ -50,7 +50,7 @@ public class SwordPieceTutorial : MonoBehaviour
         }
     }
 
-    IEnumerator set()
+    IEnumerator SetSwordOffset()
     {
         yield return new WaitForSeconds(0.2f);
         sword.GetComponent<Sword>().SetDefaultOffset(new Vector3(-0.12f, 0.09f, -0.135f));

@@ -161,8 +161,8 @@ public class UnderWorldPage : MonoBehaviour
             CameraTrans.eulerAngles = Vector3.Lerp(cameraAngleUW, cameraAngleGP, r);
 
             LightTrans.eulerAngles = Vector3.Lerp(lightAngleUW, lightAngleGP, r);
-            x--;
-            if (x < 0) yield break;
+            riseFramesLeft--;
+            if (riseFramesLeft < 0) yield break;
         }
 
         CameraTrans.eulerAngles = cameraAngleGP;
@@ -175,5 +175,5 @@ public class UnderWorldPage : MonoBehaviour
 
     }
 
-    int x = 10000;
+    int riseFramesLeft = 10000;
 }
