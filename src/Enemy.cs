@@ -185,8 +185,7 @@ public class Enemy : MonoBehaviour
         StartCoroutine(IncreaseMass());
         gameObject.tag = "DeadEnemy";
 
-        var effPos = transform.position;
-        GameObject eff = Instantiate(KillAshPrefab, effPos, transform.rotation);
+        GameObject eff = Instantiate(KillAshPrefab, transform.position, transform.rotation);
         eff.transform.localScale = transform.localScale;
         Destroy(eff, 1f);
     }

@@ -80,8 +80,8 @@ public class GameOverPage : MonoBehaviour
         // Where the old record sits on the bar. Example: record 80, score 100 gives 0.8, putting
         // the marker at 210. A new record runs the bar to 1.1 over 1.65 s, and a lower score of 50
         // against 100 runs it to 0.5 over 0.75 s.
-        float breakRatio = Mathf.Clamp((float)heightScore_inHistory / (float)heightScore, 0, 1);
-        float targetR = (float)heightScore / (float)heightScore_inHistory;
+        float breakRatio = Mathf.Clamp((float)heightScore_inHistory / heightScore, 0, 1);
+        float targetR = (float)heightScore / heightScore_inHistory;
         if (heightScore_inHistory < heightScore)
         {
             targetR = 1.1f;

@@ -246,8 +246,7 @@ public class Rope : MonoBehaviour
             return;
         }
         distanceRecord_last = distanceRecord;
-        var vector = GetRopeDirection();
-        ropeEndTrans.position += vector * backSpeed * Time.deltaTime;
+        ropeEndTrans.position += GetRopeDirection() * backSpeed * Time.deltaTime;
     }
 
     List<GameObject> splits = new List<GameObject>();
