@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static World;
 
-/// <summary>One test a job of shared/JOBS.md, through the scenes as the host builds them.</summary>
+/// <summary>One test for each thing the game does, through the scenes as the host builds them.</summary>
 public class JobTests
 {
     static Rope Rope => Player.rope;
