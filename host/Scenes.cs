@@ -125,6 +125,7 @@ public static class Scenes
         var rb = go.AddComponent<Rigidbody>();
         rb.isKinematic = true;
         rb.useGravity = false;
+        rb.constraints = RigidbodyConstraints.FreezePositionZ;
         var pc = go.AddComponent<PlayerControl>();
         pc.gravity = 300;
         pc.gravityMinAngle = 60;

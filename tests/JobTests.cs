@@ -289,6 +289,14 @@ public class JobTests
         Frames(3);
         Assert.Equal(difficulty + 1, GameManager.GameDifficulty);
         Assert.True(body.velocity.x < 0);
+
+        var wall = Obj("RightWalls").transform.GetChild(3);
+        wall.tag = "RedWall";
+        wall.position = Player.transform.position + new Vector3(0, 1, 0.3f);
+        body.velocity = Vector3.up * 5;
+        Frames(10);
+        Assert.Equal(difficulty + 2, GameManager.GameDifficulty);
+        Assert.Equal(0, Player.transform.position.z);
     }
 
     [Fact]

@@ -1,7 +1,7 @@
 // Plain stand-in for the Unity engine: bodies that move by force, gravity and drag, and colliders as
 // world boxes that send trigger and collision messages. A moving body's solid box is pushed out of
 // the solid boxes that no moving body carries, in the x-y plane the game plays in, and loses the
-// velocity that points into them; moving bodies pass through each other. No spin.
+// velocity that points into them; moving bodies pass through each other. No spin. A frozen z stays.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,11 +15,15 @@ namespace UnityEngine
         public float drag;
         public bool useGravity = true;
         public bool isKinematic;
+        public RigidbodyConstraints constraints;
         [NonSerialized] internal Vector3 force;
 
         public void AddForce(Vector3 f) => force += f;
         public void AddForceAtPosition(Vector3 f, Vector3 position) => force += f;
     }
+
+    [Flags]
+    public enum RigidbodyConstraints { FreezePositionZ = 8 }
 
     public class Collider : Component
     {
@@ -118,6 +122,7 @@ namespace UnityEngine
                 {
                     Vector3 a = rb.force / Math.Max(rb.mass, 1e-7f) + (rb.useGravity ? gravity : Vector3.zero);
                     rb.velocity = (rb.velocity + a * dt) * (1f / (1f + rb.drag * dt));
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) rb.velocity.z = 0;
                     go.transform.position += rb.velocity * dt;
                 }
                 rb.force = Vector3.zero;
